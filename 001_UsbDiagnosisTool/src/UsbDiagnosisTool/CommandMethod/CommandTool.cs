@@ -1,0 +1,178 @@
+namespace UsbDiagnosisTool.CommandMethod
+{
+    using Microsoft.Win32;
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Parses command-line tokens and stores ratings under HKCU\Software\DorteRo\RECentral 3\U3.
+    /// </summary>
+    public class CommandTool
+    {
+        public bool AnalyticsCommand(string[] strCommandLineArray, out CommandMode oCommandMode)
+        {
+            oCommandMode = new CommandMode {
+                bIsSilence = false,
+                strDeviceName = "",
+                bIsNeedToStopAtLastResultPage = false
+            };
+            return this.AnalyticsCommand(strCommandLineArray, ref oCommandMode.bIsSilence, ref oCommandMode.bIsNeedToStopAtLastResultPage, ref oCommandMode.strDeviceName, ref oCommandMode.ActionList);
+        }
+
+        /// <summary>
+        /// Tokens are read from index 1 on, ignoring case. "s" selects silent mode, "last" keeps
+        /// the last result page open, and other tokens are actions. Unknown tokens are ignored.
+        /// Returns true only when at least one action was found. An exception returns false, but
+        /// flags already set stay set.
+        /// </summary>
+        public bool AnalyticsCommand(string[] strCommandLineArray, ref bool bIsSilence, ref bool bIsNeedToStopAtLastResultPage, ref string strDeviceName, ref List<CommandAction> ActionList)
+        {
+            try
+            {
+                // A reused list is emptied so that parsing again does not append.
+                if (ActionList != null)
+                {
+                    ActionList.Clear();
+                }
+                if (ActionList == null)
+                {
+                    ActionList = new List<CommandAction>();
+                }
+                for (int i = 1; i < strCommandLineArray.Length; i++)
+                {
+                    string strCommand = strCommandLineArray[i];
+                    if (!string.IsNullOrWhiteSpace(strCommand))
+                    {
+                        if ("s".Equals(strCommand, StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            bIsSilence = true;
+                        }
+                        else if ("last".Equals(strCommand, StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            bIsNeedToStopAtLastResultPage = true;
+                        }
+                        else if (strCommand.Contains("|"))
+                        {
+                            foreach (string str2 in strCommand.Split(new char[] { '|' }))
+                            {
+                                this.AddActionToList(str2, ref ActionList);
+                            }
+                        }
+                        else
+                        {
+                            this.AddActionToList(strCommand, ref ActionList);
+                        }
+                    }
+                }
+                if (ActionList.Count > 0)
+                {
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return false;
+        }
+
+        private void AddActionToList(string strCommand, ref List<CommandAction> ActionList)
+        {
+            if ("Info".Equals(strCommand, StringComparison.InvariantCultureIgnoreCase))
+            {
+                ActionList.Add(CommandAction.INFO_TEST);
+            }
+            else if ("Speed".Equals(strCommand, StringComparison.InvariantCultureIgnoreCase))
+            {
+                ActionList.Add(CommandAction.SPEED_TEST);
+            }
+        }
+
+        /// <summary>
+        /// Returns false on any failure. Keys created before the failure remain.
+        /// </summary>
+        public bool WriteRegistry(DetectResult oDetectResult)
+        {
+            bool flag;
+            try
+            {
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software"))
+                {
+                    if (key == null)
+                    {
+                        return false;
+                    }
+                    RegistryKey refTargetKey = key.OpenSubKey("DorteRo", true);
+                    if (!this.CreateAndCreateRegistry(key, "DorteRo", ref refTargetKey))
+                    {
+                        return false;
+                    }
+                    RegistryKey key3 = refTargetKey.OpenSubKey("RECentral 3", true);
+                    if (!this.CreateAndCreateRegistry(refTargetKey, "RECentral 3", ref key3))
+                    {
+                        return false;
+                    }
+                    RegistryKey key4 = key3.OpenSubKey("U3", true);
+                    if (!this.CreateAndCreateRegistry(key3, "U3", ref key4))
+                    {
+                        return false;
+                    }
+                    // UNKNOW_OR_FAIL means the test has not run, so the stored value is left as it
+                    // is.
+                    if (oDetectResult.eInfoTestResult != TestResult.UNKNOW_OR_FAIL)
+                    {
+                        // Stored as a DWORD holding the enum's integer value.
+                        key4.SetValue("PC Level", (int) oDetectResult.eInfoTestResult);
+                    }
+                    // The speed level is kept per host and port, in one subkey each. Without a
+                    // host-and-port string it is not stored.
+                    if ((oDetectResult.eSpeedTestResult != TestResult.UNKNOW_OR_FAIL) && !string.IsNullOrEmpty(oDetectResult.strHostAndPort))
+                    {
+                        RegistryKey key5 = key4.OpenSubKey(oDetectResult.strHostAndPort, true);
+                        if (!this.CreateAndCreateRegistry(key4, oDetectResult.strHostAndPort, ref key5))
+                        {
+                            return false;
+                        }
+                        int num = (int) oDetectResult.eSpeedTestResult;
+                        key5.SetValue("Speed Level", num);
+                    }
+                }
+                flag = true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// Opens the subkey for writing and creates it first if it is missing. Returns false
+        /// instead of throwing.
+        /// </summary>
+        public bool CreateAndCreateRegistry(RegistryKey MainKey, string strKeyName, ref RegistryKey refTargetKey)
+        {
+            bool flag;
+            try
+            {
+                refTargetKey = MainKey.OpenSubKey(strKeyName, true);
+                if (refTargetKey == null)
+                {
+                    // The key is reopened after creation so that refTargetKey always comes from a
+                    // writable OpenSubKey.
+                    MainKey.CreateSubKey(strKeyName);
+                    refTargetKey = MainKey.OpenSubKey(strKeyName, true);
+                    if (refTargetKey == null)
+                    {
+                        throw new Exception("Create " + strKeyName + " key fail");
+                    }
+                }
+                flag = true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return flag;
+        }
+    }
+}
