@@ -40,6 +40,24 @@ namespace CPUPOINT
             Success = 0,
             FailAndWait = 1
         }
+
+        /// <summary>
+        /// Set by StartGetCPUInfo: the name given to the constructor and its score or negative code.
+        /// </summary>
+        public CPUInfo oResult;
+
+        private string m_strCPUName;
+        #endregion
+
+        #region Constructor
+        public CPUpoint()
+        {
+        }
+
+        public CPUpoint(string _strUserCPUName)
+        {
+            m_strCPUName = _strUserCPUName;
+        }
         #endregion
 
         #region StaticFunctions
@@ -66,6 +84,24 @@ namespace CPUPOINT
         #endregion
 
         #region PublicFunctions
+        /// <summary>
+        /// Rates the constructor's name into oResult. dCPUPoint takes StartGettingCPUInfo's value
+        /// unchanged, negative codes included; an exception gives NOFOUND_OR_UNKNOW_ERROR.
+        /// </summary>
+        public void StartGetCPUInfo()
+        {
+            oResult = new CPUInfo();
+            oResult.strCPUName = m_strCPUName;
+            try
+            {
+                oResult.dCPUPoint = StartGettingCPUInfo(m_strCPUName);
+            }
+            catch
+            {
+                oResult.dCPUPoint = (double)CPUCompareResult.NOFOUND_OR_UNKNOW_ERROR;
+            }
+        }
+
         Thread ThreadGetInfo;
         /// <summary>
         /// The refreshed list goes only to the backup file, so readers of CPUINFO.avr are not

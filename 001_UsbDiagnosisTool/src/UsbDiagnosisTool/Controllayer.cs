@@ -497,6 +497,7 @@ namespace UsbDiagnosisTool
                 try
                 {
                     m_oInterfaceUSB.GetDeviceUsbPort(strPnpID, out refunPort);
+                    m_oInterfaceUSB.GetDeviceUsbPosition(strPnpID, out refstrFullPortName);
                     bResult = true;
                 }
                 catch (Exception e)

@@ -15,18 +15,20 @@ namespace UsbDiagnosisTool
     public interface IAVerUsbDiagnosis
     {
         void RunUsbSpeedTest([In] int nEnable, [In] int nTimeOut);
-        void GetDiagnosisRate(ref long refllRate);
-        void GetDeviceUsbPort([In] string bstrPnpID, ref uint refulPort);
-        void GetDeviceNumber(ref ushort usNum);
+        void GetDiagnosisRate(out long refllRate);
+        void GetDeviceUsbPort([In] string bstrPnpID, out uint refulPort);
+        void GetDeviceNumber(out ushort usNum);
         void GetDevicesPnpID(ref Array refDevices);
         void InitializeDevice();
         void UninitializeDevice();
-        void GetDevicePnpID(ref string refstrPnpID);
+        void GetDevicePnpID(out string refstrPnpID);
         void SaveDiagnosisResult([In] string bstrPnpID, [In] uint ulPort, [In] uint ulRate);
         void SetEnableScaler([In] int bEnable);
-        void GetEnableScaler(ref int refbEnable);
+        void GetEnableScaler(out int refbEnable);
         void SetSafeMode([In] int bEnable);
-        void GetSafeMode(ref int refbEnable);
-        void GetIsConnectOnUsb3(ref int refbIsUsb3);
+        void GetSafeMode(out int refbEnable);
+        void GetIsConnectOnUsb3(out int refbIsUsb3);
+        void EnumUsb3HostCtrl(out ushort usNum);
+        void GetDeviceUsbPosition([In] string bstrPnpID, out string refstrPosition);
     }
 }

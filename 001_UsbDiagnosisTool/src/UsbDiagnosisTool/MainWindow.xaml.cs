@@ -17,7 +17,7 @@ using Microsoft.Win32;
 using PlatformAbility;
 using HCControlLibrary;
 
-using Controllayer;
+using static UsbDiagnosisTool.Controllayer;
 
 namespace UsbDiagnosisTool
 {

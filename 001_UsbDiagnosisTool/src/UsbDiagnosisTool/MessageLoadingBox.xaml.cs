@@ -1,4 +1,4 @@
-using Controllayer;
+using static UsbDiagnosisTool.Controllayer;
 using HCControlLibrary;
 using Microsoft.Win32;
 using PciInfoLibrary;
@@ -90,7 +90,7 @@ namespace UsbDiagnosisTool
 
                 #region === Get CPU Info ===
                 Info.PCInfo.dProcessorPoint = 0;
-                CpuPoint oCPUPoint = new CpuPoint(Info.PCInfo.strProcessor);
+                CPUPOINT.CPUpoint oCPUPoint = new CPUPOINT.CPUpoint(Info.PCInfo.strProcessor);
                 oCPUPoint.StartGetCPUInfo();
                 Info.PCInfo.dProcessorPoint = oCPUPoint.oResult.dCPUPoint;
 

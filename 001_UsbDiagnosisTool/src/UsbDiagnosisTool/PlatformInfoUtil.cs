@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using UsbDiagnosisTool.Util.UsbCompatiblity;
+using static UsbDiagnosisTool.Util.UsbCompatiblity;
 
 namespace UsbDiagnosisTool
 {

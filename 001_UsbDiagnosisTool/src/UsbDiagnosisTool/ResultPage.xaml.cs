@@ -4,25 +4,11 @@ namespace UsbDiagnosisTool {
     /// platform check (spHostCtrlResult, with system and host controller text). SetPageViewModel
     /// shows exactly one of the two panels.
     /// </summary>
-    public class ResultPage : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
+    public partial class ResultPage : System.Windows.Controls.UserControl {
         private MainWindow m_wndParent;
         private InputResolutionUtil m_oUtil;
         private ViewModel.ResultInfoViewModel m_vmInfo;
         private PlatformInfoUtil m_oInfoUtil;
-        internal System.Windows.Media.Animation.BeginStoryboard StoryboardOnUncheckedDisplayList_BeginStoryboard;
-        internal System.Windows.Controls.StackPanel spSpeedResult;
-        internal HCControlLibrary.HCCheckBox cbScaler;
-        internal HCControlLibrary.HCCheckBox hCCheckBox;
-        internal System.Windows.Controls.Grid gridDisplayContent;
-        internal HCControlLibrary.HCListBox hCListBox;
-        internal System.Windows.Controls.StackPanel spHostCtrlResult;
-        internal System.Windows.Controls.TextBlock tbSubTitle;
-        internal System.Windows.Controls.TextBlock tbVersion;
-        internal System.Windows.Controls.TextBlock tbContent;
-        internal System.Windows.Controls.TextBlock tbConclusion;
-        internal System.Windows.Controls.TextBlock tbSubTitle2;
-        internal System.Windows.Controls.TextBlock tbContent2;
-        private bool _contentLoaded;
 
         /// <summary>
         /// m_oInfoUtil stays null here, so only the three resolution pages may be passed. The
@@ -496,73 +482,5 @@ namespace UsbDiagnosisTool {
 			}
 		}
 
-        /// <summary>
-        /// _contentLoaded makes repeat calls no-ops, so the XAML is loaded once.
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent() {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/DorteRo USB3.0 Diagnosis Tool;component/resultpage.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-		}
-        
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0"), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-			// Connection IDs follow the element order in ResultPage's XAML, and each field or
-			// handler is wired only for its own ID.
-			switch (connectionId)
-			{
-			case 1:
-				((ResultPage)target).Loaded += new System.Windows.RoutedEventHandler(this.OnPageLoaded);
-				((ResultPage)target).Unloaded += new System.Windows.RoutedEventHandler(this.OnPageUnloaded);
-				return;
-			case 2:
-				this.StoryboardOnUncheckedDisplayList_BeginStoryboard = (System.Windows.Media.Animation.BeginStoryboard)target;
-				return;
-			case 3:
-				this.spSpeedResult = (System.Windows.Controls.StackPanel)target;
-				return;
-			case 4:
-				this.cbScaler = (HCControlLibrary.HCCheckBox)target;
-				((System.Windows.Controls.Primitives.ButtonBase)this.cbScaler).Click += new System.Windows.RoutedEventHandler(this.OnClickEnableScalerButton);
-				return;
-			case 5:
-				this.hCCheckBox = (HCControlLibrary.HCCheckBox)target;
-				((System.Windows.Controls.Primitives.ButtonBase)this.hCCheckBox).Click += new System.Windows.RoutedEventHandler(this.OnClickDisplayListButton);
-				return;
-			case 6:
-				this.gridDisplayContent = (System.Windows.Controls.Grid)target;
-				return;
-			case 7:
-				this.hCListBox = (HCControlLibrary.HCListBox)target;
-				return;
-			case 8:
-				this.spHostCtrlResult = (System.Windows.Controls.StackPanel)target;
-				return;
-			case 9:
-				this.tbSubTitle = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 10:
-				this.tbVersion = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 11:
-				this.tbContent = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 12:
-				this.tbConclusion = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 13:
-				this.tbSubTitle2 = (System.Windows.Controls.TextBlock)target;
-				return;
-			case 14:
-				this.tbContent2 = (System.Windows.Controls.TextBlock)target;
-				return;
-			}
-			this._contentLoaded = true;
-		}
     }
 }

@@ -95,7 +95,7 @@ namespace UsbDiagnosisTool.CommandMethod
             bool flag;
             try
             {
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software"))
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true))
                 {
                     if (key == null)
                     {

@@ -1,6 +1,6 @@
 namespace UsbDiagnosisTool.CommandMethod
 {
-    using Controllayer;
+    using static UsbDiagnosisTool.Controllayer;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
