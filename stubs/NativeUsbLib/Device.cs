@@ -3,7 +3,8 @@
 namespace NativeUsbLib
 {
     /// <summary>
-    /// Base of a device on the USB tree. It keeps what it was built with; UsbDevice derives from it.
+    /// Base of a device on the USB tree; UsbDevice derives from it. No caller reads what it is
+    /// built with, so nothing is kept.
     /// </summary>
     public class Device
     {
@@ -11,25 +12,8 @@ namespace NativeUsbLib
 
         public Device(Device parent, UsbApi.USB_DEVICE_DESCRIPTOR deviceDescriptor, int adapterNumber, string devicePath)
         {
-            Parent = parent;
-            DeviceDescriptor = deviceDescriptor;
-            AdapterNumber = adapterNumber;
-            DevicePath = devicePath;
         }
 
         #endregion Constructor
-
-        #region Properties
-
-        public Device Parent { get; private set; }
-
-        public UsbApi.USB_DEVICE_DESCRIPTOR DeviceDescriptor { get; private set; }
-
-        public int AdapterNumber { get; private set; }
-
-        // May be null: UsbDevice's short constructor passes none.
-        public string DevicePath { get; private set; }
-
-        #endregion Properties
     }
 }
