@@ -146,6 +146,7 @@ namespace UsbDiagnosisTool
         {
             //切到選取頁面
             SwitchPage(PAGE_TYPE.TOOL_SELECTION_PAGE);
+            SetShowCircleButton(btnNext);
 
             Api.OnDiagnosisStopEvent += new OnDiagnosisStop(Controllayer_OnDiagnosisStopEvent);
 
@@ -659,9 +660,9 @@ namespace UsbDiagnosisTool
 
             //取得硬體資訊
             Warning dlg = new Warning();
-            dlg.Owner = this;
             if (Application.Current.MainWindow != null && Application.Current.MainWindow.Visibility == Visibility.Visible)
             {
+                dlg.Owner = this;
                 dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
             else

@@ -29,9 +29,9 @@ namespace UsbDiagnosisTool
         OnPageLoaded(object sender, RoutedEventArgs e)
         {
             //Update Info
-            if (this.m_wndParent.eDiagnosisMode == MainWindow.DIAGNOSIS_MODE.OTHER)
+            if (this.m_wndParent.eDiagnosisMode == MainWindow.DIAGNOSIS_MODE.OTHER || this.m_wndParent.eDiagnosisMode == MainWindow.DIAGNOSIS_MODE.NONE)
             {
-                // OTHER means no mode was picked yet, so the default follows the device's
+                // OTHER or NONE means no mode was picked yet, so the default follows the device's
                 // safe-mode setting. A mode already set, e.g. when returning to this page, is kept
                 // and only shown.
                 Object obj      = null;
@@ -58,7 +58,6 @@ namespace UsbDiagnosisTool
             }
             else
             {
-                // Every mode other than OTHER and STANDARD, including NONE, shows as safe here.
                 this.RadioBtnSafeMode.IsChecked = true;
             }
         }

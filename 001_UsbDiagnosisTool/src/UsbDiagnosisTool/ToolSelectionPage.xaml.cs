@@ -15,10 +15,6 @@ namespace UsbDiagnosisTool
             InitializeComponent();
 
             this.m_wndParent = wndParent;
-            // The speed test option and its text start hidden, so only the host-controller check
-            // is shown.
-            this.RadioBtnSpeed.Visibility = Visibility.Collapsed;
-            this.SpeedTestDescription.Visibility = Visibility.Collapsed;
         }
 
         //*************************************************************

@@ -234,9 +234,9 @@ namespace UsbDiagnosisTool.CommandMethod
                                     break;
                             }
                             // With a device found, every action waits for its result, and after
-                            // the last one the application shuts down. With no device, an
-                            // INFO_TEST step does not wait and shuts down at once if it is last,
-                            // while a SPEED_TEST step still waits.
+                            // the last one the application shuts down. With no device, a
+                            // SPEED_TEST step, which then reports no result, does not wait and
+                            // shuts down at once if it is last, while an INFO_TEST step still waits.
                             if (bRet && this.m_bIsLastObjectExecute)
                             {
                                 this.WaitFinisihed.Wait();
@@ -245,12 +245,12 @@ namespace UsbDiagnosisTool.CommandMethod
                                 }), new object[0]);
                                 continue;
                             }
-                            if (bRet || (action != CommandAction.INFO_TEST))
+                            if (bRet || (action != CommandAction.SPEED_TEST))
                             {
                                 this.WaitFinisihed.Wait();
                                 continue;
                             }
-                            if ((((action == CommandAction.INFO_TEST) && !bRet) && this.m_bIsLastObjectExecute))
+                            if ((((action == CommandAction.SPEED_TEST) && !bRet) && this.m_bIsLastObjectExecute))
                             {
                                 Application.Current.Dispatcher.BeginInvoke(new Action(delegate {
                                     Application.Current.Shutdown();
