@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using PlatformAbility;
 using UsbDiagnosisTool.Util;
 using Xunit;
@@ -77,6 +78,23 @@ namespace UsbDiagnosisTool.Tests
             {
                 Directory.Delete(strDir, true);
             }
+        }
+
+        [Fact]
+        public void CollectedPlatformInfoLeavesTheCallersList()
+        {
+            List<USB_INFO> listUsbInfo = new List<USB_INFO> { new USB_INFO { strCaption = "xHCI" } };
+            BuildPlatformInfo(listUsbInfo);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            Assert.Single(listUsbInfo);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void BuildPlatformInfo(List<USB_INFO> listUsbInfo)
+        {
+            new PlatformInfo(default(PC_INFO), listUsbInfo);
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Net;
 using System.Reflection;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace CPUPOINT
 {
@@ -281,7 +282,7 @@ namespace CPUPOINT
             #endregion
 
             CPUInfo _result = new CPUInfo();
-            // False here means the list is empty or no entry has a name.
+            // False here means the list is empty or no entry shares a word with the name.
             if (!GetCPUPoint(_strUserCPUName, _listGeneralInfo, ref _result))
             {
                 return -6;
@@ -329,7 +330,7 @@ namespace CPUPOINT
                             string[] sListString = strCurrentCPUawINFO.Split(new char[] { '<' });
 
                             _cpuInfo.strCPUName = sListString[0];
-                            _cpuInfo.dCPUPoint = double.Parse(sListString[1].Split(new char[] { '>' })[0]);
+                            _cpuInfo.dCPUPoint = double.Parse(sListString[1].Split(new char[] { '>' })[0], CultureInfo.InvariantCulture);
                             _list.Add(_cpuInfo);
                         }
                     }
@@ -351,12 +352,13 @@ namespace CPUPOINT
         {
             try
             {
-                // Each entry becomes ",name<score>", e.g. two entries give ",A<1.5>,B<2>".
-                // Encoding.ASCII turns non-ASCII characters in names into '?'.
+                // Each entry becomes ",name<score>", e.g. two entries give ",A<1.5>,B<2>". The
+                // score is written with '.' whatever the culture, so it never holds the ','
+                // separator. Encoding.ASCII turns non-ASCII characters in names into '?'.
                 string strWriteString = "";
                 foreach (CPUInfo _cpuInfo in _list)
                 {
-                    strWriteString += ("," + _cpuInfo.strCPUName + "<" + _cpuInfo.dCPUPoint + ">");
+                    strWriteString += ("," + _cpuInfo.strCPUName + "<" + _cpuInfo.dCPUPoint.ToString(CultureInfo.InvariantCulture) + ">");
                 }
 
                 // 1 writes the live file and 2 the backup. Any other value returns false without
@@ -443,7 +445,8 @@ namespace CPUPOINT
 
             #region Get CPU List
             // Rows end at "</TR>" and cells start at "<TD>". Cell 1 holds the name between its
-            // first '>' and the next "</", and cell 2 holds the score up to "</TD>". Example:
+            // first '>' and the next "</", and cell 2 holds the score up to "</TD>"; a row without
+            // cell 2 is skipped. Example:
             // "<TR><TD><A href=x>N (2)</A></TD><TD>512</TD>" gives name "N " and score 512.
             string[] _strTRBodySplit = SplitString(_strBody, @"</TR>");
             if (_strTRBodySplit.Length > 0)
@@ -453,7 +456,7 @@ namespace CPUPOINT
                     if (!string.IsNullOrEmpty(_strTRBody))
                     {
                         string[] _strCPUNameBodySplit = SplitString(_strTRBody, @"<TD>");
-                        if (_strCPUNameBodySplit.Length > 1)
+                        if (_strCPUNameBodySplit.Length > 2)
                         {
                             if (!string.IsNullOrEmpty(_strCPUNameBodySplit[1]))
                             {
@@ -469,9 +472,10 @@ namespace CPUPOINT
                                             if (!string.IsNullOrEmpty(_strCPUPoint))
                                             {
                                                 double dCPUPoint = -1;
+                                                // Read in the invariant format, whatever the culture.
                                                 // TryParse leaves 0 on failure, so an unparsable
                                                 // score drops the row just like a literal 0.
-                                                double.TryParse(_strCPUPoint, out dCPUPoint);
+                                                double.TryParse(_strCPUPoint, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dCPUPoint);
 
                                                 if(dCPUPoint!=0)
                                                 {
@@ -562,8 +566,8 @@ namespace CPUPOINT
         #region CountCPU_Get Function
         /// <summary>
         /// Scans from the end, and the first exact match wins. Otherwise the highest partial score
-        /// is kept, and because ties use &lt;=, the entry nearest the start wins among equals. With
-        /// a non-empty list, result is always set to some entry.
+        /// is kept, and because ties use &lt;=, the entry nearest the start wins among equals. An
+        /// entry that scores 0 is never kept, so a name sharing no word with the list gives false.
         /// </summary>
         bool GetCPUPoint(string _strUserCPUName, List<CPUInfo> _ListCPUInfo, ref CPUInfo result)
         {
@@ -580,7 +584,7 @@ namespace CPUPOINT
                 }
                 else
                 {
-                    if (_currentMaxCompareNumber <= nCompareNumber)
+                    if (nCompareNumber > 0 && _currentMaxCompareNumber <= nCompareNumber)
                     {
                         _currentMaxCompareNumber = nCompareNumber;
                         result = _ListCPUInfo[i];

@@ -49,8 +49,10 @@ namespace NativeUsbLib
         }
         /// <summary>
         /// Acts on the first device whose registry property string contains "USB\Vid_" and the
-        /// vendor id in lowercase hex without zero padding. For example, vendorid 2651 is searched
-        /// for as "a5b". Contains is case-sensitive, so both parts must match in that case.
+        /// vendor id, then "&amp;Pid_" and the product id, each in four lowercase hex digits. For
+        /// example, vendorid 2651 and productid 1 are searched for as "USB\Vid_0a5b&amp;Pid_0001".
+        /// Contains is case-sensitive, so every part must match in that case. Returns whether that
+        /// device changed state; false when none matches.
         /// </summary>
         private bool SetDevice(DeviceControlFlags deviceControlFlag, UInt16 vendorid, UInt16 productid)
         {
@@ -70,6 +72,7 @@ namespace NativeUsbLib
             sg.Capacity = 2048;
 
             IntPtr h = UsbApi.SetupDiGetClassDevs(ref ClassGuid, 0, 0, 14);
+            bool bResult = false;
 
 
             // The loop ends when SetupDiEnumDeviceInfo returns false for an index past the last
@@ -78,28 +81,27 @@ namespace NativeUsbLib
             {
                 if (UsbApi.SetupDiGetDeviceRegistryProperty(h, DeviceInfoData, 1, 0, sg, 2048, IntPtr.Zero))
                 {
-                    if (sg.ToString().Contains("USB\\Vid_") && sg.ToString().Contains(vendorid.ToString("x")))
+                    if (sg.ToString().Contains("USB\\Vid_" + vendorid.ToString("x4") + "&Pid_" + productid.ToString("x4")))
                     {
                         if (deviceControlFlag == DeviceControlFlags.Disable)
                         {
                             // Disable passes state 2 to StateChange and Enable passes state 1.
-                            StateChange(2, (int)i, h);
+                            bResult = StateChange(2, (int)i, h);
                         }
                         else
                         {
-                            StateChange(1, (int)i, h);
+                            bResult = StateChange(1, (int)i, h);
                         }
 
-                        // The list handle is released right after the first match and the loop
-                        // stops, so at most one device changes state per call.
-                        UsbApi.SetupDiDestroyDeviceInfoList(h);
-
+                        // The loop stops at the first match, so at most one device changes state
+                        // per call.
                         break;
                     }
                 }
             }
 
-            return true;
+            UsbApi.SetupDiDestroyDeviceInfoList(h);
+            return bResult;
         }
 
         /// <summary>

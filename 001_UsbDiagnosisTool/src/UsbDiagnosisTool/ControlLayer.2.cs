@@ -342,7 +342,8 @@ namespace UsbDiagnosisTool
                     {
                         m_oInterfaceUSB.RunUsbSpeedTest(0, 0);
                     }
-                    ret = true;
+                    // A start without a PnpID only stops the engine, so it reports failure.
+                    ret = !bEnable || "" != strPnpID;
                 }
                 catch (Exception ex)
                 {
@@ -350,8 +351,8 @@ namespace UsbDiagnosisTool
                     HCDebug.Log("[RunUsbSpeedTest] Exception {0}", ex);
                 }
 
-                // Any running test timer is stopped and the average cleared on every call, whether
-                // the COM call succeeded or not.
+                // Any running test timer is stopped and the average and sample count cleared on
+                // every call, whether the COM call succeeded or not.
                 if (m_tDiagnosisTimer != null)
                 {
                     if (m_tDiagnosisTimer.IsEnabled)
@@ -359,6 +360,7 @@ namespace UsbDiagnosisTool
                         m_tDiagnosisTimer.Stop();
                     }
                     this.AverageRate = 0;
+                    m_nCount = 0;
                 }
 
                 // The timer starts only when the COM call succeeded and a test was requested. The
@@ -615,10 +617,11 @@ namespace UsbDiagnosisTool
             // their devices, matched on this device's PnpID.
             if (GetDevicePnpID(ref strPnpID))
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_USBControllerDevice");
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_USBControllerDevice"))
+                using (ManagementObjectCollection oControllerDevices = searcher.Get())
                 if (searcher != null)
                 {
-                    foreach (ManagementObject obj in searcher.Get())
+                    foreach (ManagementObject obj in oControllerDevices)
                     {
                         PropertyData data = null;
                         bool bIsOwn = false;
@@ -634,7 +637,8 @@ namespace UsbDiagnosisTool
                             }
                             else if (property.Name.Equals("Dependent"))
                             {
-                                if (property.Value.ToString().Contains(strPnpID))
+                                // The Dependent object path doubles each backslash of the PnpID.
+                                if (property.Value.ToString().Contains(strPnpID.Replace("\\", "\\\\")))
                                 {
                                     bIsOwn = true;
                                     break;
@@ -675,14 +679,15 @@ namespace UsbDiagnosisTool
             Boolean bRet = false;
             if (!String.IsNullOrEmpty(strDeviceID))
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_PnPSignedDriver");
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_PnPSignedDriver"))
+                using (ManagementObjectCollection oDrivers = searcher.Get())
                 if (searcher != null)
                 {
                     // Backslashes are removed on both sides so that the escaped IDs from the
                     // object path compare equal to the plain DeviceID values from
                     // Win32_PnPSignedDriver.
                     strDeviceID = strDeviceID.Replace("\\", "");
-                    foreach (ManagementObject obj in searcher.Get())
+                    foreach (ManagementObject obj in oDrivers)
                     {
                         Object data = obj["DeviceID"];
                         HCDebug.Log("DeviceID={0}", data);

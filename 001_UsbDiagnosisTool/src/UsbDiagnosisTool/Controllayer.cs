@@ -334,9 +334,8 @@ namespace UsbDiagnosisTool
                         else
                             AverageRate = (Int64)((AverageRate + iTempRate) * 0.5);
                     }
-                    // m_nCount is cleared only in the stop branch below. RunUsbSpeedTest leaves it
-                    // alone, so a test that is stopped through RunUsbSpeedTest(false) carries its
-                    // count into the next test.
+                    // m_nCount is cleared in the stop branch below and by every RunUsbSpeedTest
+                    // call, so each test drops its own first sample.
                     m_nCount++;
                 }
                 // Get Diagosis Result not Correctly If diagnosis stop.
@@ -409,7 +408,8 @@ namespace UsbDiagnosisTool
                         m_oInterfaceUSB.RunUsbSpeedTest(0, 0);
                     }
 
-                    bResult = true;
+                    // A start without a PnP ID only stops the engine, so it reports failure.
+                    bResult = !bEnable || "" != strPnpID;
                 }
                 catch (Exception e)
                 {
@@ -427,8 +427,9 @@ namespace UsbDiagnosisTool
                     }
 
                     // This happens even when the engine call failed, so a failed call still clears
-                    // the last result.
+                    // the last result and the sample count.
                     AverageRate = 0;
+                    m_nCount = 0;
                 }
 
                 if (bResult)
@@ -689,10 +690,11 @@ namespace UsbDiagnosisTool
             if (GetDevicePnpID(ref strPnpID))
             {
                 // Get all of host controller
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_USBControllerDevice");
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_USBControllerDevice"))
+                using (ManagementObjectCollection oControllerDevices = searcher.Get())
                 if (null != searcher)
                 {
-                    foreach (ManagementObject queryObj in searcher.Get())
+                    foreach (ManagementObject queryObj in oControllerDevices)
                     {
                         PropertyData DeviceIDProperty = null;
                         bool bMapping = false;
@@ -704,7 +706,9 @@ namespace UsbDiagnosisTool
                             }
                             else if (data.Name.Equals("Dependent"))
                             {
-                                if (data.Value.ToString().Contains(strPnpID))
+                                // Dependent is a WMI object path, which doubles each backslash of
+                                // the PnP ID.
+                                if (data.Value.ToString().Contains(strPnpID.Replace(@"\", @"\\")))
                                 {
                                     bMapping = true;
                                     // Leaving the property loop on a match means Antecedent must
@@ -752,7 +756,8 @@ namespace UsbDiagnosisTool
             if (!string.IsNullOrEmpty(strDeviceID))
             {
                 // Get all of host controller driver provider for check the usb host controller is ASMedia or not
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_PnPSignedDriver");
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_PnPSignedDriver"))
+                using (ManagementObjectCollection oDrivers = searcher.Get())
                 if (null != searcher)
                 {
                     // The DeviceID from the association path has doubled backslashes and this
@@ -760,7 +765,7 @@ namespace UsbDiagnosisTool
                     // them.
                     strDeviceID = strDeviceID.Replace(@"\", @"");
 
-                    foreach (ManagementObject queryObj in searcher.Get())
+                    foreach (ManagementObject queryObj in oDrivers)
                     {
                         object objDeviceID = queryObj["DeviceID"];
                         if ((null != objDeviceID) && (strDeviceID.Contains(objDeviceID.ToString().Replace(@"\", @""))))

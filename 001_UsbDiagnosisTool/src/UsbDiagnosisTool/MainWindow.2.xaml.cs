@@ -443,7 +443,9 @@ namespace UsbDiagnosisTool
 
         void AnimationCompleted(object sender, EventArgs e)
         {
-            Storyboard sb = sender as Storyboard;
+            // The sender is the storyboard's clock, so the handler is taken off the storyboard
+            // itself.
+            Storyboard sb = m_sbAnimation;
             if (null != sb)
             {
                 sb.Completed -= AnimationCompleted;
@@ -608,6 +610,10 @@ namespace UsbDiagnosisTool
                         {
                             HCDebug.Log("[GetU3HostCtrl]: RegistryKey[MatchingDeviceId] error");
                         }
+                        if (null != CurrentKey)
+                        {
+                            CurrentKey.Close();
+                        }
                        
                         if (!string.IsNullOrEmpty(strDevId))
                         {
@@ -619,11 +625,8 @@ namespace UsbDiagnosisTool
                         // result for the last one looked up. It returns false when no controller
                         // has a ROOT_HUB30 hub or when an exception ends the loop.
                         bRet = Api.GetUsb3HostCtrlInfo(0, ref USBinfo, false, strDevId);
-                        // The manufacturer is set to Unknown right after the lookup, so the
-                        // registry scan in CheckUSBInfoByPCI below decides whether this controller
-                        // is added.
-                        USBinfo.eManufacturer = HOST_CTRL_MFG.Unknown;
-
+                        // A controller the lookup identifies is added at once. For any other, the
+                        // registry scan in CheckUSBInfoByPCI below decides whether it is added.
                         if (USBinfo.eManufacturer == HOST_CTRL_MFG.Unknown)
                         {
                             // This is the fallback: it finds the PCI Enum entry whose Driver value
@@ -736,10 +739,9 @@ namespace UsbDiagnosisTool
                 // memory
                 long lValue = 0;
                 Api.GetInstallTotalMemory(ref lValue);
-                // Both operands are long, so the division yields whole gigabytes rounded down
-                // before it becomes a double. For example, 9126805504 bytes (8.5 GB) gives 8, and
-                // anything under 1073741824 bytes gives 0.
-                double dTemp = lValue / GB;
+                // The division is done in double, so the size keeps its fraction. For example,
+                // 9126805504 bytes gives 8.5.
+                double dTemp = (double)lValue / GB;
                 PCInfo.strMemory = dTemp.ToString();
 
                 return true;

@@ -462,7 +462,9 @@ namespace UsbDiagnosisTool
         /// <param name="e"></param>
         private void AnimationCompleted(object sender, EventArgs e)
         {
-            Storyboard clock = sender as Storyboard;
+            // The sender is the storyboard's clock, so the handler is taken off the storyboard
+            // itself.
+            Storyboard clock = m_sbAnimation;
             if (clock != null)
             {
                 clock.Completed -= AnimationCompleted;
@@ -641,9 +643,9 @@ namespace UsbDiagnosisTool
             /// 安裝記憶體
             long lTotalMemory = 0;
             Api.GetInstallTotalMemory(ref lTotalMemory);
-            // The division is done in long before the cast, so the size is truncated to whole GB:
-            // 17179869184 bytes gives 16, and 16642998272 bytes (about 15.5 GB) gives 15.
-            double dGB = (double)((long)lTotalMemory / GB);//GB
+            // The division is done in double, so the size keeps its fraction: 17179869184 bytes
+            // gives 16, and 16642998272 bytes gives 15.5.
+            double dGB = (double)lTotalMemory / GB;//GB
             PCInfo.dMemory = dGB;
 
             // Always returns true. Failed queries only leave their fields empty or unchanged.

@@ -268,9 +268,9 @@ namespace UsbDiagnosisTool
             //Memory
             Int64 iMemory = new Int64();
             Controllayer.Api.GetInstallTotalMemory(ref iMemory);
-            // Integer division runs before the conversion, so the value is truncated to whole GiB:
-            // 8,455,716,864 bytes gives 7.
-            double dGB = iMemory / 1024 / 1024 / 1024;
+            // The division is done in double, so the value keeps its fraction: 8,455,716,864 bytes
+            // gives 7.875.
+            double dGB = iMemory / 1024.0 / 1024 / 1024;
 
             PCInfo.strMemory = dGB.ToString();
             Mvm.dProcesses = 50;
@@ -453,6 +453,10 @@ namespace UsbDiagnosisTool
                         {
                             listUsbInfo.Add(Info);
                         }
+                    }
+                    if (hostKey != null)
+                    {
+                        hostKey.Close();
                     }
                 }
             }

@@ -511,6 +511,7 @@ namespace UsbDiagnosisTool
 
                     listUsbInfo.Add(usbContorllerInfo);
                 }
+                bResult = true;
             }
             catch (Exception e)
             {

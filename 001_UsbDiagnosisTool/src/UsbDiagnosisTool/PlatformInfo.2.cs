@@ -34,10 +34,10 @@ namespace UsbDiagnosisTool
         /// <param name="_usbInfo">the necessary information of the USB controller</param>
         public PlatformInfo(PC_INFO _pcInfo, List<USB_INFO> _usbInfo)
         {
-            // The given references are stored as they are. A null list makes Clear throw a
-            // NullReferenceException.
+            // The list is copied, so Clear and the destructor never empty the caller's own list. A
+            // null list throws an ArgumentNullException here.
             PCInfo = _pcInfo;
-            USBInfo = _usbInfo;
+            USBInfo = new List<USB_INFO>(_usbInfo);
         }
 
         /// <summary>
@@ -59,8 +59,7 @@ namespace UsbDiagnosisTool
         /// </summary>
         ~PlatformInfo()
         {
-            // With the second constructor the list is shared with the caller, so finalization
-            // empties it for every holder.
+            // Only this instance's own list is emptied.
             Clear();
             USBInfo = null;
         }

@@ -42,8 +42,9 @@ namespace UsbDiagnosisTool
         public PlatformInfo(PC_INFO _pcInfo, List<USB_INFO> _usbInfo)
         {
             this.PCInfo = _pcInfo;
-            // Keeps the caller's list instance, so Clear empties that same list.
-            this.USBInfo = _usbInfo;
+            // Keeps a copy of the caller's list, so Clear and the finalizer never empty the
+            // caller's own list.
+            this.USBInfo = new List<USB_INFO>(_usbInfo);
             this.MotherBoardInfo = default(MOTHERBOARD_INFO);
         }
 

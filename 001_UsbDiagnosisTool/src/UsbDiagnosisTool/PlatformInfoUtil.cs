@@ -604,22 +604,21 @@ namespace UsbDiagnosisTool
                 {
                     int nVer1Year = Convert.ToInt32(ver1[2]);
                     int nVer2Year = Convert.ToInt32(ver2[2]);
-                    // Returns false only when the first value's year, month and day are each
-                    // smaller than the second's. Any other combination, such as a smaller year
-                    // with a larger month, returns true.
-                    if (nVer1Year < nVer2Year)
+                    // Year, then month, then day decide. Returns false only when the first date
+                    // is older than the second; equal dates give true.
+                    if (nVer1Year == nVer2Year)
                     {
                         int nVer1Month = Convert.ToInt32(ver1[0]);
                         int nVer2Month = Convert.ToInt32(ver2[0]);
-                        if (nVer1Month < nVer2Month)
+                        if (nVer1Month == nVer2Month)
                         {
                             int nVer1Day = Convert.ToInt32(ver1[1]);
                             int nVer2Day = Convert.ToInt32(ver2[1]);
-                            if (nVer1Day < nVer2Day)
-                                return false;
+                            return nVer1Day >= nVer2Day;
                         }
+                        return nVer1Month > nVer2Month;
                     }
-                    return true;
+                    return nVer1Year > nVer2Year;
                 }
                 catch
                 {

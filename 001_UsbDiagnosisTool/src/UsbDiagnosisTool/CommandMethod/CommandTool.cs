@@ -101,17 +101,17 @@ namespace UsbDiagnosisTool.CommandMethod
                     {
                         return false;
                     }
-                    RegistryKey refTargetKey = key.OpenSubKey("DorteRo", true);
+                    RegistryKey refTargetKey = null;
                     if (!this.CreateAndCreateRegistry(key, "DorteRo", ref refTargetKey))
                     {
                         return false;
                     }
-                    RegistryKey key3 = refTargetKey.OpenSubKey("RECentral 3", true);
+                    RegistryKey key3 = null;
                     if (!this.CreateAndCreateRegistry(refTargetKey, "RECentral 3", ref key3))
                     {
                         return false;
                     }
-                    RegistryKey key4 = key3.OpenSubKey("U3", true);
+                    RegistryKey key4 = null;
                     if (!this.CreateAndCreateRegistry(key3, "U3", ref key4))
                     {
                         return false;
@@ -127,14 +127,18 @@ namespace UsbDiagnosisTool.CommandMethod
                     // host-and-port string it is not stored.
                     if ((oDetectResult.eSpeedTestResult != TestResult.UNKNOW_OR_FAIL) && !string.IsNullOrEmpty(oDetectResult.strHostAndPort))
                     {
-                        RegistryKey key5 = key4.OpenSubKey(oDetectResult.strHostAndPort, true);
+                        RegistryKey key5 = null;
                         if (!this.CreateAndCreateRegistry(key4, oDetectResult.strHostAndPort, ref key5))
                         {
                             return false;
                         }
                         int num = (int) oDetectResult.eSpeedTestResult;
                         key5.SetValue("Speed Level", num);
+                        key5.Close();
                     }
+                    key4.Close();
+                    key3.Close();
+                    refTargetKey.Close();
                 }
                 flag = true;
             }
@@ -159,7 +163,7 @@ namespace UsbDiagnosisTool.CommandMethod
                 {
                     // The key is reopened after creation so that refTargetKey always comes from a
                     // writable OpenSubKey.
-                    MainKey.CreateSubKey(strKeyName);
+                    MainKey.CreateSubKey(strKeyName).Close();
                     refTargetKey = MainKey.OpenSubKey(strKeyName, true);
                     if (refTargetKey == null)
                     {

@@ -153,11 +153,21 @@ namespace UsbDiagnosisTool.CommandMethod
                 {
                     // Actions run one at a time in the order parsed. The lock keeps two command
                     // threads from interleaving.
+                    int nStep = 0;
                     foreach (var action in oCommandMode.ActionList)
                     {
-                        // The check compares enum values, so with Speed|Info|Speed the last flag
-                        // is already set at the first Speed.
-                        if (action == oCommandMode.ActionList.Last())
+                        // Reset for each action so that the Wait below blocks until this action's
+                        // own result arrives.
+                        WaitFinisihed.Reset();
+
+                        // Cleared before the action is dispatched, because UIControll sets it to
+                        // true only when the next action should run. If it is still false after
+                        // the wait, the thread ends itself.
+                        m_bIsNeedContinue = false;
+
+                        // The check goes by position, so with Speed|Info|Speed only the second
+                        // Speed is the last action.
+                        if (++nStep == oCommandMode.ActionList.Count)
                         {
                             m_bIsLastObjectExecute = true;
                         }
@@ -196,10 +206,6 @@ namespace UsbDiagnosisTool.CommandMethod
                         {
                         }
 
-                        // Cleared before waiting, because UIControll sets it to true only when the
-                        // next action should run. If it is still false after the wait, the thread
-                        // ends itself.
-                        m_bIsNeedContinue = false;
                         WaitFinisihed.Wait();
                         if (!m_bIsNeedContinue)
                         {
@@ -242,13 +248,14 @@ namespace UsbDiagnosisTool.CommandMethod
                 {
                     try
                     {
+                        int nStep = 0;
                         foreach (var action in oCommandMode.ActionList)
                         {
                             // Reset for each action so that the Wait below blocks until this
                             // action's own result arrives.
                             WaitFinisihed.Reset();
 
-                            if (action == oCommandMode.ActionList.Last())
+                            if (++nStep == oCommandMode.ActionList.Count)
                             {
                                 m_bIsLastObjectExecute = true;
                             }
@@ -635,20 +642,20 @@ namespace UsbDiagnosisTool.CommandMethod
 				    if (key == null)
 					    return false;
 
-				    var oFirstKey = key.OpenSubKey("DorteRo", true);
+				    Microsoft.Win32.RegistryKey oFirstKey = null;
 				    if (!CreateAndCreateRegistry(key, "DorteRo", ref oFirstKey))
 				    {
 					    return false;
 				    }
 
 
-				    var oSecondKey = oFirstKey.OpenSubKey("RECentral 3", true);
+				    Microsoft.Win32.RegistryKey oSecondKey = null;
 				    if (!CreateAndCreateRegistry(oFirstKey, "RECentral 3", ref oSecondKey))
 				    {
 					    return false;
 				    }
 
-				    var oThirdKey = oSecondKey.OpenSubKey("U3", true);
+				    Microsoft.Win32.RegistryKey oThirdKey = null;
 				    if (!CreateAndCreateRegistry(oSecondKey, "U3", ref oThirdKey))
 				    {
 					    return false;
@@ -661,7 +668,7 @@ namespace UsbDiagnosisTool.CommandMethod
 
                     if (oDetectResult.eSpeedTestResult != TestResult.UNKNOW_OR_FAIL && !String.IsNullOrEmpty(oDetectResult.strHostAndPort))
 				    {
-					    var oFourthKey = oThirdKey.OpenSubKey(oDetectResult.strHostAndPort, true);
+					    Microsoft.Win32.RegistryKey oFourthKey = null;
 					    if (!CreateAndCreateRegistry(oThirdKey, oDetectResult.strHostAndPort, ref oFourthKey))
 					    {
 						    return false;
@@ -669,7 +676,11 @@ namespace UsbDiagnosisTool.CommandMethod
 
 					    int nSpeedValue = (int)oDetectResult.eSpeedTestResult;
 					    oFourthKey.SetValue("Speed Level", nSpeedValue);
+					    oFourthKey.Close();
 				    }
+				    oThirdKey.Close();
+				    oSecondKey.Close();
+				    oFirstKey.Close();
 			    }
 
 			    
@@ -694,7 +705,7 @@ namespace UsbDiagnosisTool.CommandMethod
 			    if (refTargetKey == null)
 			    {
 				    // The key is opened again with write access after it is created.
-				    MainKey.CreateSubKey(strKeyName);
+				    MainKey.CreateSubKey(strKeyName).Close();
 				    refTargetKey = MainKey.OpenSubKey(strKeyName, true);
 				    if (refTargetKey == null)
 				    {

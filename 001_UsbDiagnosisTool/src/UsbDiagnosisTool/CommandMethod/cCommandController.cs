@@ -123,12 +123,16 @@ namespace UsbDiagnosisTool.CommandMethod
                 try
                 {
                     Monitor.Enter(obj = this.m_oLock, ref lockTaken);
+                    int nStep = 0;
                     foreach (CommandAction action in this.oCommandMode.ActionList)
                     {
                         this.WaitFinisihed.Reset();
-                        // Actions are compared by enum value. In "Info|Speed|Info" the flag is
-                        // already set at the first Info, because it equals the last entry.
-                        if (action == this.oCommandMode.ActionList.Last<CommandAction>())
+                        // Cleared before the step is posted. Only UIControll sets it back to true,
+                        // so any other outcome ends the sequence after this step.
+                        this.m_bIsNeedContinue = false;
+                        // The flag goes by position, so in "Info|Speed|Info" only the second Info
+                        // is the last step.
+                        if (++nStep == this.oCommandMode.ActionList.Count)
                         {
                             this.m_bIsLastObjectExecute = true;
                         }
@@ -158,9 +162,6 @@ namespace UsbDiagnosisTool.CommandMethod
                         catch
                         {
                         }
-                        // Cleared before waiting. Only UIControll sets it back to true, so any
-                        // other outcome ends the sequence after this step.
-                        this.m_bIsNeedContinue = false;
                         this.WaitFinisihed.Wait();
                         if (!this.m_bIsNeedContinue)
                         {
@@ -206,10 +207,11 @@ namespace UsbDiagnosisTool.CommandMethod
                     Monitor.Enter(obj = this.m_oLock, ref lockTaken);
                     try
                     {
+                        int nStep = 0;
                         foreach (CommandAction action in this.oCommandMode.ActionList)
                         {
                             this.WaitFinisihed.Reset();
-                            if (action == this.oCommandMode.ActionList.Last<CommandAction>())
+                            if (++nStep == this.oCommandMode.ActionList.Count)
                             {
                                 this.m_bIsLastObjectExecute = true;
                             }
