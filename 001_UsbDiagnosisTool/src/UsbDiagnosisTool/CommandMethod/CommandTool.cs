@@ -53,9 +53,9 @@ namespace UsbDiagnosisTool.CommandMethod
                         }
                         else if (strCommand.Contains("|"))
                         {
-                            foreach (string str2 in strCommand.Split(new char[] { '|' }))
+                            foreach (string strAction in strCommand.Split(new char[] { '|' }))
                             {
-                                this.AddActionToList(str2, ref ActionList);
+                                this.AddActionToList(strAction, ref ActionList);
                             }
                         }
                         else
@@ -92,7 +92,6 @@ namespace UsbDiagnosisTool.CommandMethod
         /// </summary>
         public bool WriteRegistry(DetectResult oDetectResult)
         {
-            bool flag;
             try
             {
                 using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true))
@@ -101,18 +100,18 @@ namespace UsbDiagnosisTool.CommandMethod
                     {
                         return false;
                     }
-                    RegistryKey refTargetKey = null;
-                    if (!this.CreateAndCreateRegistry(key, "DorteRo", ref refTargetKey))
+                    RegistryKey oFirstKey = null;
+                    if (!this.CreateAndCreateRegistry(key, "DorteRo", ref oFirstKey))
                     {
                         return false;
                     }
-                    RegistryKey key3 = null;
-                    if (!this.CreateAndCreateRegistry(refTargetKey, "RECentral 3", ref key3))
+                    RegistryKey oSecondKey = null;
+                    if (!this.CreateAndCreateRegistry(oFirstKey, "RECentral 3", ref oSecondKey))
                     {
                         return false;
                     }
-                    RegistryKey key4 = null;
-                    if (!this.CreateAndCreateRegistry(key3, "U3", ref key4))
+                    RegistryKey oThirdKey = null;
+                    if (!this.CreateAndCreateRegistry(oSecondKey, "U3", ref oThirdKey))
                     {
                         return false;
                     }
@@ -121,32 +120,31 @@ namespace UsbDiagnosisTool.CommandMethod
                     if (oDetectResult.eInfoTestResult != TestResult.UNKNOW_OR_FAIL)
                     {
                         // Stored as a DWORD holding the enum's integer value.
-                        key4.SetValue("PC Level", (int) oDetectResult.eInfoTestResult);
+                        oThirdKey.SetValue("PC Level", (int) oDetectResult.eInfoTestResult);
                     }
                     // The speed level is kept per host and port, in one subkey each. Without a
                     // host-and-port string it is not stored.
                     if ((oDetectResult.eSpeedTestResult != TestResult.UNKNOW_OR_FAIL) && !string.IsNullOrEmpty(oDetectResult.strHostAndPort))
                     {
-                        RegistryKey key5 = null;
-                        if (!this.CreateAndCreateRegistry(key4, oDetectResult.strHostAndPort, ref key5))
+                        RegistryKey oFourthKey = null;
+                        if (!this.CreateAndCreateRegistry(oThirdKey, oDetectResult.strHostAndPort, ref oFourthKey))
                         {
                             return false;
                         }
-                        int num = (int) oDetectResult.eSpeedTestResult;
-                        key5.SetValue("Speed Level", num);
-                        key5.Close();
+                        int nSpeedValue = (int) oDetectResult.eSpeedTestResult;
+                        oFourthKey.SetValue("Speed Level", nSpeedValue);
+                        oFourthKey.Close();
                     }
-                    key4.Close();
-                    key3.Close();
-                    refTargetKey.Close();
+                    oThirdKey.Close();
+                    oSecondKey.Close();
+                    oFirstKey.Close();
                 }
-                flag = true;
+                return true;
             }
             catch (Exception)
             {
                 return false;
             }
-            return flag;
         }
 
         /// <summary>
@@ -155,7 +153,6 @@ namespace UsbDiagnosisTool.CommandMethod
         /// </summary>
         public bool CreateAndCreateRegistry(RegistryKey MainKey, string strKeyName, ref RegistryKey refTargetKey)
         {
-            bool flag;
             try
             {
                 refTargetKey = MainKey.OpenSubKey(strKeyName, true);
@@ -170,13 +167,12 @@ namespace UsbDiagnosisTool.CommandMethod
                         throw new Exception("Create " + strKeyName + " key fail");
                     }
                 }
-                flag = true;
+                return true;
             }
             catch (Exception)
             {
                 return false;
             }
-            return flag;
         }
     }
 }

@@ -59,13 +59,13 @@ namespace UsbDiagnosisTool.CommandMethod
             {
                 // A process that has already exited or cannot be ended is ignored, so startup goes
                 // on.
-                foreach (Process process2 in processesByName)
+                foreach (Process process in processesByName)
                 {
                     try
                     {
-                        if (process2.Id != currentProcess.Id)
+                        if (process.Id != currentProcess.Id)
                         {
-                            process2.Kill();
+                            process.Kill();
                         }
                     }
                     catch
@@ -102,13 +102,13 @@ namespace UsbDiagnosisTool.CommandMethod
 
         private void NonSilenceMode()
         {
-            string strDiagnosisDevice = "";
-            uint pDriverVersion = 0;
-            string strHostANdPort = "";
+            string strPnpID = "";
+            uint unPort = 0;
+            string strHostAndPort = "";
             // The host-and-port string found here becomes the registry subkey name that the speed
             // level is written under.
-            this.m_oMaindow.DetectDevice(ref strDiagnosisDevice, ref pDriverVersion, ref strHostANdPort);
-            this.oDetectResult.strHostAndPort = strHostANdPort;
+            this.m_oMaindow.DetectDevice(ref strPnpID, ref unPort, ref strHostAndPort);
+            this.oDetectResult.strHostAndPort = strHostAndPort;
             this.m_oMaindow.Show();
             // The command sequence drives the window, so the UI stays disabled until UIControll
             // enables it again.
@@ -119,10 +119,9 @@ namespace UsbDiagnosisTool.CommandMethod
             }
             this.tCommandModeThread = new Thread(delegate () {
                 bool lockTaken = false;
-                object obj = null;
                 try
                 {
-                    Monitor.Enter(obj = this.m_oLock, ref lockTaken);
+                    Monitor.Enter(this.m_oLock, ref lockTaken);
                     int nStep = 0;
                     foreach (CommandAction action in this.oCommandMode.ActionList)
                     {
@@ -175,7 +174,7 @@ namespace UsbDiagnosisTool.CommandMethod
                 {
                     if (lockTaken)
                     {
-                        Monitor.Exit(obj);
+                        Monitor.Exit(this.m_oLock);
                     }
                 }
             });
@@ -190,21 +189,20 @@ namespace UsbDiagnosisTool.CommandMethod
         /// </summary>
         private void SilenceMode()
         {
-            string strDiagnosisDevice = "";
-            uint pDriverVersion = 0;
-            string strHostANdPort = "";
-            bool bRet = this.m_oMaindow.DetectDevice(ref strDiagnosisDevice, ref pDriverVersion, ref strHostANdPort);
-            this.oDetectResult.strHostAndPort = strHostANdPort;
+            string strPnpID = "";
+            uint unPort = 0;
+            string strHostAndPort = "";
+            bool bRet = this.m_oMaindow.DetectDevice(ref strPnpID, ref unPort, ref strHostAndPort);
+            this.oDetectResult.strHostAndPort = strHostAndPort;
             if ((this.tCommandModeThread != null) && this.tCommandModeThread.IsAlive)
             {
                 this.tCommandModeThread.Abort();
             }
             this.tCommandModeThread = new Thread(delegate () {
                 bool lockTaken = false;
-                object obj = null;
                 try
                 {
-                    Monitor.Enter(obj = this.m_oLock, ref lockTaken);
+                    Monitor.Enter(this.m_oLock, ref lockTaken);
                     try
                     {
                         int nStep = 0;
@@ -268,7 +266,7 @@ namespace UsbDiagnosisTool.CommandMethod
                 {
                     if (lockTaken)
                     {
-                        Monitor.Exit(obj);
+                        Monitor.Exit(this.m_oLock);
                     }
                 }
             });
@@ -280,33 +278,33 @@ namespace UsbDiagnosisTool.CommandMethod
         {
             this.oDetectResult.eSpeedTestResult = TestResult.UNKNOW_OR_FAIL;
             List<InputResolutionItem> supportResolutionList = oSpeedTestResult.GetSupportResolutionList();
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
+            bool bIsScaleredSupported = false;
+            bool bIsNOTSupported = false;
+            bool bIsOriginSupported = false;
             // Each item counts in one group only, and origin support takes precedence over scaled
             // support.
             foreach (InputResolutionItem item in supportResolutionList)
             {
                 if (item.bSupportOriginSource)
                 {
-                    flag3 = true;
+                    bIsOriginSupported = true;
                     continue;
                 }
                 if (item.bSupportScaleredSource)
                 {
-                    flag = true;
+                    bIsScaleredSupported = true;
                     continue;
                 }
-                flag2 = true;
+                bIsNOTSupported = true;
             }
             // [origin, origin] gives All_SUPPORT, [origin, neither] gives PART_SUPPORT, and
             // [neither, neither] gives NOT_SUPPORT. An empty list falls through to PART_SUPPORT.
             // This never changes refbIsNeedPresentResult.
-            if ((flag3 && !flag2) && !flag)
+            if ((bIsOriginSupported && !bIsNOTSupported) && !bIsScaleredSupported)
             {
                 this.oDetectResult.eSpeedTestResult = TestResult.All_SUPPORT;
             }
-            else if ((!flag3 && !flag) && flag2)
+            else if ((!bIsOriginSupported && !bIsScaleredSupported) && bIsNOTSupported)
             {
                 this.oDetectResult.eSpeedTestResult = TestResult.NOT_SUPPORT;
             }
