@@ -121,13 +121,13 @@ namespace UsbDiagnosisTool {
 					// from the main window, so it carries over to a new ResultPage.
 					this.m_vmInfo.bCanUseScaler = true;
 					this.m_vmInfo.bIsSupport = true;
-					object obj = null;
-					bool flag = false;
-					// obj is unboxed as bool only when GetCommand reports success. A non-bool
-					// value would throw InvalidCastException.
-					flag = this.m_wndParent.GetCommand(MainWindow.UI_COMMAND.CTRL_ENABLE_SCALER, ref obj);
-					if (flag) {
-						this.m_vmInfo.bEnableScaler = (bool)obj;
+					object objEnableScaler = null;
+					bool bResult = false;
+					// objEnableScaler is unboxed as bool only when GetCommand reports success. A
+					// non-bool value would throw InvalidCastException.
+					bResult = this.m_wndParent.GetCommand(MainWindow.UI_COMMAND.CTRL_ENABLE_SCALER, ref objEnableScaler);
+					if (bResult) {
+						this.m_vmInfo.bEnableScaler = (bool)objEnableScaler;
 					}
 					this.spHostCtrlResult.Visibility = System.Windows.Visibility.Collapsed;
 					this.spSpeedResult.Visibility = System.Windows.Visibility.Visible;
@@ -167,7 +167,7 @@ namespace UsbDiagnosisTool {
         private void OnClickDisplayListButton(object sender, System.Windows.RoutedEventArgs e) {
             System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
 
-            if ((System.Windows.Controls.CheckBox)checkBox != null && this.m_wndParent != null) {
+            if (checkBox != null && this.m_wndParent != null) {
                 if (checkBox.IsChecked.Value) {
                     this.m_wndParent.RunCommand(MainWindow.UI_COMMAND.ANI_WND_LARGE, null);
                 }
@@ -184,7 +184,7 @@ namespace UsbDiagnosisTool {
         private void OnClickEnableScalerButton(object sender, System.Windows.RoutedEventArgs e) {
             System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
 
-            if ((System.Windows.Controls.CheckBox)checkBox != null && this.m_wndParent != null) {
+            if (checkBox != null && this.m_wndParent != null) {
                 if (checkBox.IsChecked.Value) {
                     this.m_wndParent.RunCommand(MainWindow.UI_COMMAND.CTRL_ENABLE_SCALER, true);
                     this.ChangeResolutionList(true);
@@ -203,34 +203,34 @@ namespace UsbDiagnosisTool {
         /// </summary>
         private void ChangeResolutionList(bool bEnableScaler) {
             if (bEnableScaler) {
-                foreach (ViewModel.ResolutionInfoViewModel current in this.ResolutionListViewModel.listResolution) {
-                    if (current.bSupportOriginSource || current.bSupportScaleredSource) {
-                        current.eSupportStatus = ViewModel.SUPPORT_STATUS.SUPPORT;
+                foreach (ViewModel.ResolutionInfoViewModel item in this.ResolutionListViewModel.listResolution) {
+                    if (item.bSupportOriginSource || item.bSupportScaleredSource) {
+                        item.eSupportStatus = ViewModel.SUPPORT_STATUS.SUPPORT;
                     }
                     else {
-                        current.eSupportStatus = ViewModel.SUPPORT_STATUS.NOT_SUPPORT;
+                        item.eSupportStatus = ViewModel.SUPPORT_STATUS.NOT_SUPPORT;
                     }
                     // Rows with native support keep whatever caption they had. The off branch
                     // resets it to "".
-                    if (!current.bSupportOriginSource && current.bSupportScaleredSource) {
-                        current.strDownScaleFrameRate = "→ " + current.strDownScale;
-                        current.bIsShowScaledInfo = true;
+                    if (!item.bSupportOriginSource && item.bSupportScaleredSource) {
+                        item.strDownScaleFrameRate = "→ " + item.strDownScale;
+                        item.bIsShowScaledInfo = true;
                     }
                 }
             }
             else {
-                foreach (ViewModel.ResolutionInfoViewModel current2 in this.ResolutionListViewModel.listResolution) {
-                    if (current2.bSupportOriginSource) {
-                        current2.eSupportStatus = ViewModel.SUPPORT_STATUS.SUPPORT;
+                foreach (ViewModel.ResolutionInfoViewModel item in this.ResolutionListViewModel.listResolution) {
+                    if (item.bSupportOriginSource) {
+                        item.eSupportStatus = ViewModel.SUPPORT_STATUS.SUPPORT;
                     }
-                    else if (current2.bSupportScaleredSource) {
-                        current2.eSupportStatus = ViewModel.SUPPORT_STATUS.PART_SUPPORT;
+                    else if (item.bSupportScaleredSource) {
+                        item.eSupportStatus = ViewModel.SUPPORT_STATUS.PART_SUPPORT;
                     }
                     else {
-                        current2.eSupportStatus = ViewModel.SUPPORT_STATUS.NOT_SUPPORT;
+                        item.eSupportStatus = ViewModel.SUPPORT_STATUS.NOT_SUPPORT;
                     }
-                    current2.strDownScaleFrameRate = "";
-                    current2.bIsShowScaledInfo = false;
+                    item.strDownScaleFrameRate = "";
+                    item.bIsShowScaledInfo = false;
                 }
             }
         }
@@ -240,106 +240,99 @@ namespace UsbDiagnosisTool {
 		/// check. Assumes oUtil.Info, its PCInfo and USBInfo are non-null.
 		/// </summary>
 		private void ReportPlatformDiagnosisResult(PlatformInfoUtil oUtil) {
-			string str = string.Empty;
+			string strResult = string.Empty;
 			this.tbContent.Inlines.Clear();
 			PlatformInfo info = oUtil.Info;
 			// Duplicates are removed with USB_INFO's default equality before the controller count
 			// in the header is taken.
 			info.USBInfo = System.Linq.Enumerable.ToList<USB_INFO>(System.Linq.Enumerable.Distinct<USB_INFO>(info.USBInfo));
-			string text = "{0} {1} GB ({2})\r";
+			string strSpecFormat = "{0} {1} GB ({2})\r";
 			// Sizes under 1 GB are shown in MB, truncated: 0.7 GB gives (int)716.8 = 716 MB. Zero
 			// and negative values stay in GB. The converted value is written back into
 			// info.PCInfo.dMemory.
 			if (info.PCInfo.dMemory > 0.0 && info.PCInfo.dMemory < 1.0) {
 				info.PCInfo.dMemory = (int)(info.PCInfo.dMemory * 1024.0);
-				text = "{0} {1} MB ({2})\r";
+				strSpecFormat = "{0} {1} MB ({2})\r";
 			}
-			string strHeader = this.TryFindResource("LAB_SYSTEM_INFO") as string;
-			this.tbSubTitle.Text = strHeader;
+			this.tbSubTitle.Text = this.TryFindResource("LAB_SYSTEM_INFO") as string;
 			this.tbVersion.Text = "ver." + Singleton.CompatiblityList.ListVersion;
-			string arg = this.TryFindResource("LAB_PLATFORM") as string;
-			this.tbContent.Inlines.Add(string.Format("{0} {1}\r", arg, info.PCInfo.strPlatform));
-			string arg2 = this.TryFindResource("LAB_PROCESSOR") as string;
-			this.tbContent.Inlines.Add(string.Format("{0} {1}\r", arg2, info.PCInfo.strProcessor));
-			string arg3 = this.TryFindResource("LAB_GRAPHICS_CARD") as string;
-			this.tbContent.Inlines.Add(string.Format("{0} {1}\r", arg3, info.PCInfo.strGraphicsCard));
-			string arg4 = this.TryFindResource("LAB_MEMORY") as string;
+			this.tbContent.Inlines.Add(string.Format("{0} {1}\r", this.TryFindResource("LAB_PLATFORM") as string, info.PCInfo.strPlatform));
+			this.tbContent.Inlines.Add(string.Format("{0} {1}\r", this.TryFindResource("LAB_PROCESSOR") as string, info.PCInfo.strProcessor));
+			this.tbContent.Inlines.Add(string.Format("{0} {1}\r", this.TryFindResource("LAB_GRAPHICS_CARD") as string, info.PCInfo.strGraphicsCard));
 			// The third placeholder shows nSpeedTestTime in parentheses.
-			string arg5 = string.Concat(info.PCInfo.nSpeedTestTime);
-			this.tbContent.Inlines.Add(string.Format(text, arg4, info.PCInfo.dMemory, arg5));
+			this.tbContent.Inlines.Add(string.Format(strSpecFormat, this.TryFindResource("LAB_MEMORY") as string, info.PCInfo.dMemory, string.Concat(info.PCInfo.nSpeedTestTime)));
 			// This is a substring test, so any product name containing "10" skips the note. A null
 			// name also skips it.
 			if (info.PCInfo.oSystemInfo.strOsProductName != null && !info.PCInfo.oSystemInfo.strOsProductName.Contains("10")) {
-				string arg6 = this.TryFindResource("LAB_HOST_CTRL_NOT_WIN10_ISSUE") as string;
-				this.tbContent.Inlines.Add(string.Format("{0}  \r", arg6));
+				this.tbContent.Inlines.Add(string.Format("{0}  \r", this.TryFindResource("LAB_HOST_CTRL_NOT_WIN10_ISSUE") as string));
 			}
-			COMPARE_RESULT pCResult = oUtil.PCResult;
+			COMPARE_RESULT ePCResult = oUtil.PCResult;
 			// LogToFileWithTime is Conditional, so this call and its argument are compiled only
 			// when TRACE or DEBUG is defined for this file.
-			HCDebug.LogToFileWithTime(string.Concat(pCResult));
+			HCDebug.LogToFileWithTime(string.Concat(ePCResult));
 			// ALL_ALLOW gives the pass page and each other listed result gives the fail page. Any
 			// other value leaves the page set by the constructor.
-			switch (pCResult) {
+			switch (ePCResult) {
 			case COMPARE_RESULT.ALL_ALLOW:
 				this.SetPageViewModel(PAGE_RESULT.RESULT_PC_SUPPORT);
-				str = (this.TryFindResource("LAB_1080P_CONCLUSTION") as string);
+				strResult = (this.TryFindResource("LAB_1080P_CONCLUSTION") as string);
 				// The resource text names 1080p, and here it is rewritten to 4K in both letter
 				// cases.
-				str = str.Replace("1080P", "4K").Replace("1080p", "4K");
+				strResult = strResult.Replace("1080P", "4K").Replace("1080p", "4K");
 				// Below a dProcessorPoint of 7500 a second sentence is appended. It is formatted
 				// at once with the device name.
 				if (info.PCInfo.dProcessorPoint < 7500.0) {
-					str = str + "\r" + string.Format(this.TryFindResource("LAB_1080P_NEED_WITH_DISPLAYCARD") as string, oUtil.Device);
+					strResult = strResult + "\r" + string.Format(this.TryFindResource("LAB_1080P_NEED_WITH_DISPLAYCARD") as string, oUtil.Device);
 				}
 				// The whole text is formatted again, so any brace left in the appended sentence
 				// would be read as a format item.
-				this.tbConclusion.Text = string.Format(str, oUtil.Device) + "\r";
+				this.tbConclusion.Text = string.Format(strResult, oUtil.Device) + "\r";
 				break;
 			case COMPARE_RESULT.PART_A_ALLOW:
 				this.SetPageViewModel(PAGE_RESULT.RESULT_PC_NOT_SUPPORT);
-				str = (this.TryFindResource("LAB_720P_CONCLUSTION") as string);
+				strResult = (this.TryFindResource("LAB_720P_CONCLUSTION") as string);
 				// Order matters: 1080 becomes 4K before 720 becomes 1080, or the new 1080 would
 				// also turn into 4K. For example, "720p … 1080p" gives "1080p … 4K".
-				str = str.Replace("1080P", "4K").Replace("1080P", "4K");
-				str = str.Replace("1080p", "4K").Replace("1080p", "4K");
-				str = str.Replace("720P", "1080P").Replace("720p", "1080p");
-				this.tbConclusion.Text = string.Format(str, oUtil.Device) + "\r";
+				strResult = strResult.Replace("1080P", "4K").Replace("1080P", "4K");
+				strResult = strResult.Replace("1080p", "4K").Replace("1080p", "4K");
+				strResult = strResult.Replace("720P", "1080P").Replace("720p", "1080p");
+				this.tbConclusion.Text = string.Format(strResult, oUtil.Device) + "\r";
 				break;
 			// PART_B uses the 720p text as stored.
 			case COMPARE_RESULT.PART_B_ALLOW:
 				this.SetPageViewModel(PAGE_RESULT.RESULT_PC_NOT_SUPPORT);
-				str = (this.TryFindResource("LAB_720P_CONCLUSTION") as string);
-				this.tbConclusion.Text = string.Format(str, oUtil.Device) + "\r";
+				strResult = (this.TryFindResource("LAB_720P_CONCLUSTION") as string);
+				this.tbConclusion.Text = string.Format(strResult, oUtil.Device) + "\r";
 				break;
 			case COMPARE_RESULT.NOT_SUPPORT: {
 				this.SetPageViewModel(PAGE_RESULT.RESULT_PC_NOT_SUPPORT);
-				str = (this.TryFindResource("LAB_OTHER_CONCLUSTION") as string) + "\r";
+				strResult = (this.TryFindResource("LAB_OTHER_CONCLUSTION") as string) + "\r";
 				// Regex.Split also returns captured groups, so "A{B}C" splits into "", "A", "B",
-				// "C", "". array[1] is the prefix and array[3] the suffix, and the braced part is
+				// "C", "". strRet[1] is the prefix and strRet[3] the suffix, and the braced part is
 				// replaced by the LAB_SPEC_LINK run. The resource must hold a {…} pair on one
-				// line; without a match, array[1] throws IndexOutOfRangeException. The greedy
+				// line; without a match, strRet[1] throws IndexOutOfRangeException. The greedy
 				// prefix uses the last '{'.
 				System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("(?<prefix>.*)\\{(?<web>.*)\\}(?<postfix>.*)");
-				string[] array = regex.Split(str);
-				this.tbConclusion.Inlines.Add(new System.Windows.Documents.Run(array[1]));
-				str = (this.TryFindResource("LAB_SPEC_LINK") as string);
-				System.Windows.Documents.Hyperlink hyperlink = new System.Windows.Documents.Hyperlink(new System.Windows.Documents.Run(str));
+				string[] strRet = regex.Split(strResult);
+				this.tbConclusion.Inlines.Add(new System.Windows.Documents.Run(strRet[1]));
+				strResult = (this.TryFindResource("LAB_SPEC_LINK") as string);
+				System.Windows.Documents.Hyperlink hyperlink = new System.Windows.Documents.Hyperlink(new System.Windows.Documents.Run(strResult));
 				hyperlink.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(0x22, 0x6F, 0xF6));
 				hyperlink.Click += (s, args) => {
 					System.Diagnostics.Process.Start(this.GetSpecificationsLink(oUtil.Device));
 				};
 				this.tbConclusion.Inlines.Add(hyperlink);
-				this.tbConclusion.Inlines.Add(new System.Windows.Documents.Run(array[3]));
+				this.tbConclusion.Inlines.Add(new System.Windows.Documents.Run(strRet[3]));
 				break;
 			}
 			}
-			str = (this.TryFindResource("LAB_HOST_CTRL_INFO") as string);
+			strResult = (this.TryFindResource("LAB_HOST_CTRL_INFO") as string);
 			// Counts the deduplicated list from above.
-			this.tbSubTitle2.Text = string.Format(str, info.USBInfo.Count);
-			str = (this.TryFindResource("LAB_HOST_CTRL_CONTACT_US") as string);
+			this.tbSubTitle2.Text = string.Format(strResult, info.USBInfo.Count);
+			strResult = (this.TryFindResource("LAB_HOST_CTRL_CONTACT_US") as string);
 			// With no contact text there is nothing to link, so the report is shown plain and the
 			// localized link is skipped.
-			if (string.IsNullOrWhiteSpace(str)) {
+			if (string.IsNullOrWhiteSpace(strResult)) {
 				this.tbContent2.Inlines.Add(oUtil.Report);
 				return;
 			}
@@ -347,14 +340,12 @@ namespace UsbDiagnosisTool {
 				// Braces are removed from the report so the only {…} pair is the one around the
 				// contact text, which ChangeHyperLinkColor turns into the link. Report "R" and
 				// contact "C" give "R{C}".
-				string text2 = oUtil.Report.Replace("{", "").Replace("}", "");
-				string strDataWords = text2 + "{" + str + "}";
-				string name = System.Globalization.CultureInfo.CurrentCulture.Name;
+				string strDataWords = oUtil.Report.Replace("{", "").Replace("}", "") + "{" + strResult + "}";
+				string strCultureName = System.Globalization.CultureInfo.CurrentCulture.Name;
 				string strLink = "https://www.vendor.example/gaming/technical_support";
-				string strCultureName;
 				// Only zh-CN, ja-JP and en-US take their own URL from the device list. Every other
 				// culture keeps the default.
-				if ((strCultureName = name) != null) {
+				if (strCultureName != null) {
 					if (!(strCultureName == "zh-CN")) {
 						if (!(strCultureName == "ja-JP")) {
 							if (strCultureName == "en-US") {
@@ -420,33 +411,33 @@ namespace UsbDiagnosisTool {
                 }
                 // Setting Text clears the existing inlines before the runs are added.
                 refTextBlock.Text = "";
-                string text = "";
-                string text2 = "";
-                string text3 = "";
-                string[] array = strDataWords.Split('{');
+                string strPrefix = "";
+                string strPostfix = "";
+                string strLinkText = "";
+                string[] strOpenSplit = strDataWords.Split('{');
 
                 // Split never returns null, so this only catches a missing brace. The throw routes
                 // to the plain-text fallback.
-                if (array == null || array.Length < 2) {
+                if (strOpenSplit == null || strOpenSplit.Length < 2) {
                     throw new System.Exception("No char '{'");
                 }
-                string[] array2 = array[1].Split('}');
-                if (array2 == null || array2.Length < 2) {
+                string[] strCloseSplit = strOpenSplit[1].Split('}');
+                if (strCloseSplit == null || strCloseSplit.Length < 2) {
                     throw new System.Exception("No char '}'");
                 }
-                if (array.Length >= 1) {
-                    text = array[0];
+                if (strOpenSplit.Length >= 1) {
+                    strPrefix = strOpenSplit[0];
                 }
-                if (array2.Length >= 1) {
-                    text3 = array2[0];
+                if (strCloseSplit.Length >= 1) {
+                    strLinkText = strCloseSplit[0];
                 }
-                if (array2.Length == 2) {
-                    text2 = array2[1];
+                if (strCloseSplit.Length == 2) {
+                    strPostfix = strCloseSplit[1];
                 }
-                System.Windows.Documents.Run run = new System.Windows.Documents.Run(text);
-                run.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFE6E6E6"));
-                refTextBlock.Inlines.Add(run);
-                System.Windows.Documents.Hyperlink hyperlink = new System.Windows.Documents.Hyperlink(new System.Windows.Documents.Run(text3) {
+                System.Windows.Documents.Run runPrefix = new System.Windows.Documents.Run(strPrefix);
+                runPrefix.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFE6E6E6"));
+                refTextBlock.Inlines.Add(runPrefix);
+                System.Windows.Documents.Hyperlink hyperlink = new System.Windows.Documents.Hyperlink(new System.Windows.Documents.Run(strLinkText) {
                     Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FF3297FB"))
                 });
                 // A relative or malformed strLink throws UriFormatException here, which the catch
@@ -456,13 +447,13 @@ namespace UsbDiagnosisTool {
                 // starts the browser.
                 hyperlink.RequestNavigate += new System.Windows.Navigation.RequestNavigateEventHandler(this.OpenWebEvent);
                 refTextBlock.Inlines.Add(hyperlink);
-                System.Windows.Documents.Run run2 = new System.Windows.Documents.Run(text2);
-                run2.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFE6E6E6"));
-                refTextBlock.Inlines.Add(run2);
+                System.Windows.Documents.Run runPostfix = new System.Windows.Documents.Run(strPostfix);
+                runPostfix.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFE6E6E6"));
+                refTextBlock.Inlines.Add(runPostfix);
             } catch (System.Exception) {
-                System.Windows.Documents.Run run4 = new System.Windows.Documents.Run(strDataWords);
-                run4.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFE6E6E6"));
-                refTextBlock.Inlines.Add(run4);
+                System.Windows.Documents.Run runPlain = new System.Windows.Documents.Run(strDataWords);
+                runPlain.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFE6E6E6"));
+                refTextBlock.Inlines.Add(runPlain);
             }
             return;
         }
