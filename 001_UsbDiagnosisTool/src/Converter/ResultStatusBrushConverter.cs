@@ -28,9 +28,9 @@ namespace Converter
             }
             if ((bool)value)
             {
-                return m_brushGray != null ? (object)m_brushGray : System.Windows.Media.Brushes.Gray;
+                return m_brushGray != null ? m_brushGray : System.Windows.Media.Brushes.Gray;
             }
-            return m_brushRed != null ? (object)m_brushRed : System.Windows.Media.Brushes.Red;
+            return m_brushRed != null ? m_brushRed : System.Windows.Media.Brushes.Red;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

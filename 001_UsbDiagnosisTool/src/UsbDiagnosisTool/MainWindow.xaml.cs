@@ -428,7 +428,7 @@ namespace UsbDiagnosisTool
 
                     if (ImageSource != null)
                     {
-                        DiscreteObjectKeyFrame kfFrameInfo = new DiscreteObjectKeyFrame(ImageSource, TimeSpan.FromMilliseconds((double)33 * i));
+                        DiscreteObjectKeyFrame kfFrameInfo = new DiscreteObjectKeyFrame(ImageSource, TimeSpan.FromMilliseconds(33 * i));
                         oAnimation.KeyFrames.Add(kfFrameInfo);
                     }
                 }
@@ -464,15 +464,15 @@ namespace UsbDiagnosisTool
         {
             // The sender is the storyboard's clock, so the handler is taken off the storyboard
             // itself.
-            Storyboard clock = m_sbAnimation;
-            if (clock != null)
+            Storyboard sb = m_sbAnimation;
+            if (sb != null)
             {
-                clock.Completed -= AnimationCompleted;
+                sb.Completed -= AnimationCompleted;
 
                 // Stop and Remove end the loading frames on imgLoading once the run finishes, so
                 // the next Begin starts from the first frame.
-                clock.Stop();
-                clock.Remove();
+                sb.Stop();
+                sb.Remove();
             }
         }
 

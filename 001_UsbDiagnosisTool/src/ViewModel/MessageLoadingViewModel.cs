@@ -17,7 +17,7 @@ namespace ViewModel
                 m_dProcesses = value;
                 // dProcesses is a percentage of a 250-pixel bar: 40 gives a width of 100. Values
                 // outside 0–100 are not clamped.
-                dBarWidth = (double)(250 * (m_dProcesses / 100));
+                dBarWidth = 250 * (m_dProcesses / 100);
                 OnPropertyChanged("dProcesses");
                 OnPropertyChanged("dBarWidth");
             }

@@ -18,15 +18,15 @@ namespace UsbDiagnosisTool.Util
             {
                 using (var resource = GetEmbeddedStream(file))
                 {
-                    using (FileStream str = new FileStream(System.IO.Path.Combine(outputDir, strTargetName), FileMode.Create))
+                    using (FileStream fileStream = new FileStream(System.IO.Path.Combine(outputDir, strTargetName), FileMode.Create))
                     {
                         // A byte-by-byte copy bounded by Length, so the resource stream must
                         // report its length.
                         for (int i = 0; i < resource.Length; i++)
                         {
-                            str.WriteByte((byte)resource.ReadByte());
+                            fileStream.WriteByte((byte)resource.ReadByte());
                         }
-                        str.Close();
+                        fileStream.Close();
                     }
                 }
 
